@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using System.Web.Optimization;
 using System.Web.Mvc;
 using System.Web.Http;
 using System.Web.Routing;
@@ -44,6 +43,31 @@ namespace WelleRel.Controllers
 #endregion
 
 #region Models
+
+#region AdjustmentDetails
+
+namespace WelleRel.Models
+{
+    [Table("adjustments_details")]
+    public class AdjustmentDetails
+    {
+        [Key]
+        public int id { get; set; }
+        public int adjustment_id { get; set; }
+        public int supply_id { get; set; }
+        public int quantity { get; set; }
+        public decimal? unit_cost { get; set; }
+        public decimal? total_cost { get; set; }
+
+        [ForeignKey("adjustment_id")]
+        public virtual AdjustmentsHeader FKAdjustment { get; set; }
+
+        [ForeignKey("supply_id")]
+        public virtual Supplies FKSupply { get; set; }
+    }
+}
+
+#endregion
 
 #region AdjustmentsHeader
 

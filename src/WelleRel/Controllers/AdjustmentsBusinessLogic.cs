@@ -1,5 +1,5 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using WelleRel.Models;
 using System;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.IO;
-using DocumentObjectModel = MigraDoc.DocumentObjectModel;
+using DocumentObjectModel = MigraDocCore.DocumentObjectModel;
 
 namespace WelleRel.Controllers
 {
@@ -29,7 +29,7 @@ namespace WelleRel.Controllers
 
             List<ContentCell> content = new List<ContentCell>();
             content.Add(new ContentCell("DATE PRINTED:\n" + DateTime.Now.ToString("dd MMMM yyyy hh:mmtt").ToUpper(), 0, 8));
-            content.Add(new ContentCell("", 1, 12, false, true, paragraphAlignment: ParagraphAlignment.Right, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center, leftBorderBold: false));
+            content.Add(new ContentCell("", 1, 12, false, true, alignment: ParagraphAlignment.Right, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center, bottomBorder: false));
             Report.AddRowContent(content);
             Report.AddNewLine();
 
@@ -47,7 +47,7 @@ namespace WelleRel.Controllers
 
             content = new List<ContentCell>();
             content.Add(new ContentCell("Entity Name: ", 0, 9, true));
-            content.Add(new ContentCell("NORTHWIND STATE COLLEGE", 1, 10, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, leftBorderBold: true));
+            content.Add(new ContentCell("NORTHWIND STATE COLLEGE", 1, 10, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, bottomBorder: true));
 
             Report.AddRowContent(content);
 
@@ -62,18 +62,18 @@ namespace WelleRel.Controllers
 
             content = new List<ContentCell>();
             content.Add(new ContentCell("Reference No.: ", 0, 9, true));
-            content.Add(new ContentCell(adjustment.Header.local, 1, 10, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, leftBorderBold: true));
+            content.Add(new ContentCell(adjustment.Header.local, 1, 10, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, bottomBorder: true));
             content.Add(new ContentCell("", 2, 9, false, true));
             content.Add(new ContentCell("Report Processed By: ", 3, 9, true));
-            content.Add(new ContentCell(adjustment.Header.FKProcessedBy.firstname + " " + adjustment.Header.FKProcessedBy.lastname, 4, 9, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, leftBorderBold: true));
+            content.Add(new ContentCell(adjustment.Header.FKProcessedBy.firstname + " " + adjustment.Header.FKProcessedBy.lastname, 4, 9, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, bottomBorder: true));
             Report.AddRowContent(content);
 
             content = new List<ContentCell>();
             content.Add(new ContentCell("Transaction References: ", 0, 9, true));
-            content.Add(new ContentCell(adjustment.Header.reference, 1, 10, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, leftBorderBold: true));
+            content.Add(new ContentCell(adjustment.Header.reference, 1, 10, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, bottomBorder: true));
             content.Add(new ContentCell("", 2, 9, false, true));
             content.Add(new ContentCell("Date Processed:", 3, 9, true));
-            content.Add(new ContentCell(adjustment.Header.created_at.ToString("dd MMMM yyyy"), 4, 9, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, leftBorderBold: true));
+            content.Add(new ContentCell(adjustment.Header.created_at.ToString("dd MMMM yyyy"), 4, 9, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, bottomBorder: true));
             Report.AddRowContent(content);
 
             columns = new List<ContentColumn>();
@@ -84,12 +84,12 @@ namespace WelleRel.Controllers
 
             content = new List<ContentCell>();
             content.Add(new ContentCell("Reason(s) leading to this adjustment: ", 0, 9, true));
-            content.Add(new ContentCell(adjustment.Header.reasonLeadingTo, 1, 10, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, leftBorderBold: true));
+            content.Add(new ContentCell(adjustment.Header.reasonLeadingTo, 1, 10, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, bottomBorder: true));
             Report.AddRowContent(content);
 
             content = new List<ContentCell>();
             content.Add(new ContentCell("Other important details: ", 0, 9, true));
-            content.Add(new ContentCell(adjustment.Header.details, 1, 10, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, leftBorderBold: true));
+            content.Add(new ContentCell(adjustment.Header.details, 1, 10, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom, bottomBorder: true));
             Report.AddRowContent(content);
 
             Report.AddNewLine();
@@ -105,22 +105,22 @@ namespace WelleRel.Controllers
             //Supply Header
             Report.AddTable(columns, true);
             content = new List<ContentCell>();
-            content.Add(new ContentCell("Stock No.", 0, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell("Description", 1, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell("Quantity", 2, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell("Unit Cost", 3, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell("Total Cost", 4, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Stock No.", 0, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Description", 1, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Quantity", 2, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Unit Cost", 3, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Total Cost", 4, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
             Report.AddRowContent(content, 0.25);
 
             //Supply list
             foreach (AdjustmentDetails adjustmentdetail in adjustment.Details)
             {
                 content = new List<ContentCell>();
-                content.Add(new ContentCell(adjustmentdetail.FKSupply.stocknumber, 0, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-                content.Add(new ContentCell(adjustmentdetail.FKSupply.details, 1, 8, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-                content.Add(new ContentCell(adjustmentdetail.quantity.ToString(), 2, 8, paragraphAlignment: ParagraphAlignment.Right, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-                content.Add(new ContentCell(adjustmentdetail.unit_cost.ToString(), 3, 8, paragraphAlignment: ParagraphAlignment.Right, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-                content.Add(new ContentCell(adjustmentdetail.total_cost.ToString(), 4, 8, paragraphAlignment: ParagraphAlignment.Right, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(adjustmentdetail.FKSupply.stocknumber, 0, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(adjustmentdetail.FKSupply.details, 1, 8, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(adjustmentdetail.quantity.ToString(), 2, 8, alignment: ParagraphAlignment.Right, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(adjustmentdetail.unit_cost.ToString(), 3, 8, alignment: ParagraphAlignment.Right, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(adjustmentdetail.total_cost.ToString(), 4, 8, alignment: ParagraphAlignment.Right, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
                 Report.AddRowContent(content, 0.25);
             }
 
@@ -130,7 +130,7 @@ namespace WelleRel.Controllers
 
             Report.AddTable(columns, true);
             content = new List<ContentCell>();
-            content.Add(new ContentCell("*** NOTHING FOLLOWS ***", 0, 8, true, true, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("*** NOTHING FOLLOWS ***", 0, 8, true, true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
             Report.AddRowContent(content, .25);
 
             columns = new List<ContentColumn>();
@@ -145,11 +145,11 @@ namespace WelleRel.Controllers
             for (int i = adjustment.Details.Count + 1; i <= 15; i++)
             {
                 content = new List<ContentCell>();
-                content.Add(new ContentCell(string.Empty, 0, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-                content.Add(new ContentCell(string.Empty, 1, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-                content.Add(new ContentCell(string.Empty, 2, 8, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-                content.Add(new ContentCell(string.Empty, 3, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-                content.Add(new ContentCell(string.Empty, 4, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(string.Empty, 0, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(string.Empty, 1, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(string.Empty, 2, 8, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(string.Empty, 3, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+                content.Add(new ContentCell(string.Empty, 4, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
                 Report.AddRowContent(content, 0.25);
             }
 
@@ -161,32 +161,32 @@ namespace WelleRel.Controllers
 
             Report.AddTable(columns, true);
             content = new List<ContentCell>();
-            content.Add(new ContentCell(string.Empty, 0, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell("Processed By:".ToUpper(), 1, 7, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell("Certified By:".ToUpper(), 2, 7, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell("Approved By:".ToUpper(), 3, 7, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(string.Empty, 0, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Processed By:".ToUpper(), 1, 7, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Certified By:".ToUpper(), 2, 7, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Approved By:".ToUpper(), 3, 7, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
             Report.AddRowContent(content, .2);
 
             content = new List<ContentCell>();
-            content.Add(new ContentCell("Signature:", 0, 8, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom));
-            content.Add(new ContentCell(string.Empty, 1, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(string.Empty, 2, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(string.Empty, 3, 8, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Signature:", 0, 8, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Bottom));
+            content.Add(new ContentCell(string.Empty, 1, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(string.Empty, 2, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(string.Empty, 3, 8, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
             Report.AddRowContent(content, .5);
 
             Offices ProcessorOffice = db.Offices.Where(d => d.code == adjustment.Header.FKProcessedBy.Office).FirstOrDefault();
             content = new List<ContentCell>();
-            content.Add(new ContentCell("Name:", 0, 8, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell((adjustment.Header.FKProcessedBy.firstname + " " + adjustment.Header.FKProcessedBy.lastname).ToUpper(), 1, 8, true, false, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(ProcessorOffice.head.ToUpper(), 2, 8, b_Bold: true, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(ProcessorOffice.FKOffice.head.ToUpper(), 3, 8, b_Bold: true, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Name:", 0, 8, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell((adjustment.Header.FKProcessedBy.firstname + " " + adjustment.Header.FKProcessedBy.lastname).ToUpper(), 1, 8, true, false, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(ProcessorOffice.head.ToUpper(), 2, 8, bold: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(ProcessorOffice.FKOffice.head.ToUpper(), 3, 8, bold: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
             Report.AddRowContent(content, .25);
 
             content = new List<ContentCell>();
-            content.Add(new ContentCell("Designation:", 0, 8, false, true, paragraphAlignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(adjustment.Header.FKProcessedBy.position + ", " + ProcessorOffice.code, 1, 8, b_Underline: true, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(ProcessorOffice.head_title + ", " + ProcessorOffice.code, 2, 8, b_Underline: true, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(ProcessorOffice.FKOffice.head_title, 3, 8, b_Underline: true, paragraphAlignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell("Designation:", 0, 8, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(adjustment.Header.FKProcessedBy.position + ", " + ProcessorOffice.code, 1, 8, underline: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(ProcessorOffice.head_title + ", " + ProcessorOffice.code, 2, 8, underline: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(ProcessorOffice.FKOffice.head_title, 3, 8, underline: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
             Report.AddRowContent(content, .25);
 
             return Report.GenerateReport();

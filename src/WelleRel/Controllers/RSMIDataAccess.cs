@@ -25,7 +25,7 @@ namespace WelleRel.Controllers
                     Unit = d.FKSupply.FKUnit.abbreviation,
                     QtyIssued = (int)d.issued_quantity,
                     UnitCost = d.issued_cost,
-                    Amount = (double)d.total_issued_cost
+                    Amount = d.total_issued_cost
                 }).ToList();
 
             foreach (RSMI item in RSMI)
