@@ -67,6 +67,11 @@ namespace WelleRel
     public class Reports
     {
         private Document document = new Document();
+
+        public Reports()
+        {
+            document.Styles[StyleNames.Normal].Font.Name = "DejaVu Serif";
+        }
         private Section section;
         private Table table;
         private double contentWidth;

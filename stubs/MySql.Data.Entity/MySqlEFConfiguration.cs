@@ -9,6 +9,7 @@ namespace MySql.Data.Entity
         public MySqlEFConfiguration()
         {
             SetProviderFactory("MySql.Data.MySqlClient", MySqlClientFactory.Instance);
+            SetProviderServices("MySql.Data.MySqlClient", MySqlProviderServices.Instance);
         }
     }
 }
