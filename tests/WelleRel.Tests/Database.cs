@@ -25,7 +25,8 @@ INSERT INTO requests (id, local, office_id, issued_by, purpose, status, approved
  (1, 'RIS-0001', 2, 1, 'Office use', 'approved', '2026-03-02', '2026-03-01'),
  (2, 'RIS-0002', 2, 1, 'Office use', 'approved', '2026-03-02', '2026-03-01'),
  (3, 'RIS-0003', 3, 1, 'Office use', 'approved', '2026-03-02', '2026-03-01'),
- (4, 'RIS-0004', 6, 1, 'Campus use', 'approved', '2026-03-02', '2026-03-01');
+ (4, 'RIS-0004', 6, 1, 'Campus use', 'approved', '2026-03-02', '2026-03-01'),
+ (5, 'RIS-0005', 2, 1, 'Laboratory use', 'approved', '2026-03-02', '2026-03-01');
 INSERT INTO requests_supplies (supply_id, request_id, quantity_requested, quantity_issued) VALUES
  (1, 1, 7, 7), (2, 1, 12, 12), (1, 2, 3, 3), (1, 3, 3, 3), (1, 4, 3, 3);
 INSERT INTO requests_signatories VALUES ('1', 1, 'Rita Requestor', 'Secretary', 'Aaron Approver', 'Department Head');
@@ -45,7 +46,10 @@ INSERT INTO adjustments_details VALUES (1, 1, 1, 2, 10.00, 20.00), (2, 1, 2, 4, 
             {
                 connection.Open();
                 string[] tables = { "Units", "supplies", "offices", "users", "requests", "requests_supplies", "requests_signatories", "stockcards", "adjustments_header", "adjustments_details" };
-                new MySqlCommand(string.Concat(tables.Select(t => "DELETE FROM " + t + ";")) + Seed, connection).ExecuteNonQuery();
+                var twenty = Enumerable.Range(101, 20);
+                string twentyItems = "INSERT INTO supplies VALUES " + string.Join(", ", twenty.Select(i => "(" + i + ", 'SN-" + i + "', 'Item " + i + "', 1, 10)"))
+                    + "; INSERT INTO requests_supplies (supply_id, request_id, quantity_requested) VALUES " + string.Join(", ", twenty.Select(i => "(" + i + ", 5, 1)")) + ";";
+                new MySqlCommand(string.Concat(tables.Select(t => "DELETE FROM " + t + ";")) + Seed + twentyItems, connection).ExecuteNonQuery();
             }
         }
     }

@@ -104,5 +104,24 @@ namespace WelleRel.Tests
 
             Assert.Contains("*Request will expire on 07 March 2026", text);
         }
+
+        [Fact]
+        public void RISOfTwentyItemsListsThemOnPageOneAndEndsOnPageTwo()
+        {
+            var pdf = new RequestBusinessLogic().GenerateRIS("RIS-0005");
+            string page1 = Pdf.Text(pdf, 1);
+            string page2 = Pdf.Text(pdf, 2);
+
+            Assert.Matches(@"Pages:\s+2\s", Pdf.Info(pdf));
+            Assert.Contains("Page 1 of 2", page1);
+            for (int i = 101; i <= 120; i++)
+            {
+                Assert.Contains("SN-" + i, page1);
+            }
+            Assert.Contains("*** PAGE 1 OF 2 ***", page1);
+            Assert.Contains("Purpose:", page2);
+            Assert.Matches(@"DEAN DELA CRUZ\s+VERA VICE\s+IVAN ISSUER", page2);
+            Assert.Contains("*Request will expire on 05 March 2026", page2);
+        }
     }
 }

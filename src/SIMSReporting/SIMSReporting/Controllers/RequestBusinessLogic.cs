@@ -36,7 +36,7 @@ namespace WelleRel.Controllers
             pdf.ReportFilename = @"RIS-" + viewmodel.RISNo;
             MultiPagingModifier = requestedItemCount <= 15 ? 15 : 25;
 
-            int pageNumber = (requestedItemCount <= 15 ? 1 : (requestedItemCount > 15 && requestedItemCount <= 24 ? 2 : requestedItemCount / MultiPagingModifier) + 1);
+            int pageNumber = (requestedItemCount <= 15 ? 1 : (requestedItemCount > 15 && requestedItemCount <= 24 ? 2 : requestedItemCount / MultiPagingModifier + 1));
             int n = MultiPagingModifier;
             for (int index = 1; index <= pageNumber; index++)
             {
