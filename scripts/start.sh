@@ -5,12 +5,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 app=$(pwd)/src/WelleRel
 
-packages="mono-devel fonts-dejavu-core mariadb-server mono-fastcgi-server4 nginx-light libmono-microsoft-web-infrastructure1.0-cil"
-missing=$(for p in $packages; do dpkg -s "$p" >/dev/null 2>&1 || echo "$p"; done)
-if [ -n "$missing" ]; then
-    apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing
-fi
+bash scripts/install.sh mono-devel fonts-dejavu-core mariadb-server mono-fastcgi-server4 nginx-light libmono-microsoft-web-infrastructure1.0-cil
 
 bash scripts/db.sh sims
 dotnet build src/WelleRel

@@ -3,12 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 
-packages="mono-devel poppler-utils fonts-dejavu-core mariadb-server"
-missing=$(for p in $packages; do dpkg -s "$p" >/dev/null 2>&1 || echo "$p"; done)
-if [ -n "$missing" ]; then
-    apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing
-fi
+bash scripts/install.sh mono-devel poppler-utils fonts-dejavu-core mariadb-server
 
 bash scripts/db.sh sims_test --fresh
 dotnet test tests/WelleRel.Tests

@@ -1,0 +1,8 @@
+#!/usr/bin/env bash
+# Installs those of the Debian packages named that are missing.
+set -euo pipefail
+missing=$(for p in "$@"; do dpkg -s "$p" >/dev/null 2>&1 || echo "$p"; done)
+if [ -n "$missing" ]; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing
+fi
