@@ -57,6 +57,10 @@ namespace WelleRel.Tests
             Assert.Matches(@"SN-001\s+Bond paper\s+2\s+10\.00\s+20\.00", text);
             Assert.Matches(@"SN-002\s+Ballpen\s+4\s+5\.50\s+22\.00", text);
             Assert.Matches(@"PAULA PROCESSOR\s+CARL CERTIFIER\s+ALMA APPROVER", text);
+
+            string noOffice = Pdf.Text(new AdjustmentsBusinessLogic().GenerateAdjustmentReport("ADJ-0002"));
+
+            Assert.Matches(@"Name:\s+NORA NOBODY\s", noOffice);
         }
 
         [Fact]
@@ -95,6 +99,24 @@ namespace WelleRel.Tests
             Assert.Matches(@"Dean\s+Vice President\s+Staff, PSMO", subOffice);
             Assert.Matches(@"ANDREA ADMIN\s+PEDRO PRESIDENT\s+IVAN ISSUER", topOffice);
             Assert.Matches(@"Chief Administrative Officer\s+President\s+Staff, PSMO", topOffice);
+        }
+
+        [Fact]
+        public void RISOfAPendingRequestLeavesTheApprovalDateAndIssuerBlank()
+        {
+            string fifteenItems = Pdf.Text(new RequestBusinessLogic().GenerateRIS("RIS-0006"));
+            string oneItem = Pdf.Text(new RequestBusinessLogic().GenerateRIS("RIS-0007"));
+
+            Assert.Contains("SN-115", fifteenItems);
+            Assert.Matches(@"SN-002\s+pc\s+Ballpen\s+5\s", oneItem);
+            foreach (string text in new[] { fifteenItems, oneItem })
+            {
+                Assert.Contains("*** NOTHING FOLLOWS ***", text);
+                Assert.Matches(@"DEAN DELA CRUZ\s+VERA VICE\s", text);
+                Assert.DoesNotContain("IVAN ISSUER", text);
+                Assert.Matches(@"\*Request will expire on\s", text);
+                Assert.DoesNotMatch(@"expire on \d", text);
+            }
         }
 
         [Fact]

@@ -178,15 +178,15 @@ namespace WelleRel.Controllers
             content = new List<ContentCell>();
             content.Add(new ContentCell("Name:", 0, 8, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
             content.Add(new ContentCell((adjustment.Header.FKProcessedBy.firstname + " " + adjustment.Header.FKProcessedBy.lastname).ToUpper(), 1, 8, true, false, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(ProcessorOffice.head.ToUpper(), 2, 8, bold: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(ProcessorOffice.FKOffice.head.ToUpper(), 3, 8, bold: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(ProcessorOffice == null ? null : ProcessorOffice.head.ToUpper(), 2, 8, bold: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(ProcessorOffice == null ? null : ProcessorOffice.FKOffice.head.ToUpper(), 3, 8, bold: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
             Report.AddRowContent(content, .25);
 
             content = new List<ContentCell>();
             content.Add(new ContentCell("Designation:", 0, 8, false, true, alignment: ParagraphAlignment.Left, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(adjustment.Header.FKProcessedBy.position + ", " + ProcessorOffice.code, 1, 8, underline: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(ProcessorOffice.head_title + ", " + ProcessorOffice.code, 2, 8, underline: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
-            content.Add(new ContentCell(ProcessorOffice.FKOffice.head_title, 3, 8, underline: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(adjustment.Header.FKProcessedBy.position + ", " + (ProcessorOffice == null ? null : ProcessorOffice.code), 1, 8, underline: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(ProcessorOffice == null ? null : ProcessorOffice.head_title + ", " + ProcessorOffice.code, 2, 8, underline: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
+            content.Add(new ContentCell(ProcessorOffice == null ? null : ProcessorOffice.FKOffice.head_title, 3, 8, underline: true, alignment: ParagraphAlignment.Center, verticalAlignment: DocumentObjectModel.Tables.VerticalAlignment.Center));
             Report.AddRowContent(content, .25);
 
             return Report.GenerateReport();

@@ -41,7 +41,7 @@ namespace WelleRel.Controllers
                                            : Signatory.requestor_designation,
                 ApprovedBy = Signatory == null ? RISHeader.FKOffice.head_office == null ? RISHeader.FKOffice.head:RISHeader.FKOffice.FKOffice.head : Signatory.approver_name,
                 ApprovedByDesignation = Signatory == null ? RISHeader.FKOffice.head_office == null ? RISHeader.FKOffice.head_title : RISHeader.FKOffice.FKOffice.head_title : Signatory.approver_designation,
-                IssuedBy = issuer.firstname + " " + issuer.lastname,
+                IssuedBy = issuer == null ? null : issuer.firstname + " " + issuer.lastname,
                 FundCluster = null,
                 ReleasedBy = releaser == null ? null : releaser.firstname + " " + releaser.lastname,
                 ReleasedAt = RISHeader.released_at == null ? (DateTime?)null : RISHeader.released_at,

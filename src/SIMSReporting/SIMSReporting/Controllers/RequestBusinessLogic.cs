@@ -359,13 +359,13 @@ namespace WelleRel.Controllers
                     if (viewmodel.Division == "Office of the Vice President for Branches and Satellite Campuses")
                     {
                         lstCellContents = new List<ContentCell>();
-                        lstCellContents.Add(new ContentCell("*Request will expire on " + (viewmodel.ApprovedAt.Value.AddDays(5)).ToString("dd MMMM yyyy"), 0, 8, verticalAlignment: VerticalAlignment.Center));
+                        lstCellContents.Add(new ContentCell("*Request will expire on " + (viewmodel.ApprovedAt == null ? null : (viewmodel.ApprovedAt.Value.AddDays(5)).ToString("dd MMMM yyyy")), 0, 8, verticalAlignment: VerticalAlignment.Center));
                         pdf.AddRowContent(lstCellContents, 0);
                     }
                     else
                     {
                         lstCellContents = new List<ContentCell>();
-                        lstCellContents.Add(new ContentCell("*Request will expire on " + (viewmodel.ApprovedAt.Value.AddDays(3)).ToString("dd MMMM yyyy"), 0, 8, verticalAlignment: VerticalAlignment.Center));
+                        lstCellContents.Add(new ContentCell("*Request will expire on " + (viewmodel.ApprovedAt == null ? null : (viewmodel.ApprovedAt.Value.AddDays(3)).ToString("dd MMMM yyyy")), 0, 8, verticalAlignment: VerticalAlignment.Center));
                         pdf.AddRowContent(lstCellContents, 0);
                     }
 
@@ -488,13 +488,13 @@ namespace WelleRel.Controllers
                     if (viewmodel.Division == "Office of the Vice President for Branches and Satellite Campuses")
                     {
                         lstCellContents = new List<ContentCell>();
-                        lstCellContents.Add(new ContentCell("*Request will expire on " + (viewmodel.ApprovedAt.Value.AddDays(5)).ToString("dd MMMM yyyy"), 0, 8, verticalAlignment: VerticalAlignment.Center));
+                        lstCellContents.Add(new ContentCell("*Request will expire on " + (viewmodel.ApprovedAt == null ? null : (viewmodel.ApprovedAt.Value.AddDays(5)).ToString("dd MMMM yyyy")), 0, 8, verticalAlignment: VerticalAlignment.Center));
                         pdf.AddRowContent(lstCellContents, 0);
                     }
                     else
                     {
                         lstCellContents = new List<ContentCell>();
-                        lstCellContents.Add(new ContentCell("*Request will expire on " + (viewmodel.ApprovedAt.Value.AddDays(3)).ToString("dd MMMM yyyy"), 0, 8, verticalAlignment: VerticalAlignment.Center));
+                        lstCellContents.Add(new ContentCell("*Request will expire on " + (viewmodel.ApprovedAt == null ? null : (viewmodel.ApprovedAt.Value.AddDays(3)).ToString("dd MMMM yyyy")), 0, 8, verticalAlignment: VerticalAlignment.Center));
                         pdf.AddRowContent(lstCellContents, 0);
                     }
 
