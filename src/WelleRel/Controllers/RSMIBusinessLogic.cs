@@ -22,7 +22,6 @@ namespace WelleRel.Controllers
         public MemoryStream GenerateRSMI(string Month, int Year)
         {
 
-            MemoryStream ms;
             Reports rept = new Reports();
 
             var data = rsmiDA.GetReleasedRIS(Month, Year);
@@ -391,9 +390,7 @@ namespace WelleRel.Controllers
                 count += recordPerPage;
             }
 
-            ms = rept.GenerateReport();
-
-            return ms;
+            return rept.GenerateReport();
         }
     }
 }

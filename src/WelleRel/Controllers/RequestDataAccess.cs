@@ -44,7 +44,7 @@ namespace WelleRel.Controllers
                 IssuedBy = issuer == null ? null : issuer.firstname + " " + issuer.lastname,
                 FundCluster = null,
                 ReleasedBy = releaser == null ? null : releaser.firstname + " " + releaser.lastname,
-                ReleasedAt = RISHeader.released_at == null ? (DateTime?)null : RISHeader.released_at,
+                ReleasedAt = RISHeader.released_at,
                 RequestedSupplies = new List<RequestedSupplies>()
             };
             List<RequestedSupplies> supplies = db.RequestedSupplies.Where(d => d.FKRequests.local == RISNo).ToList();
