@@ -12,7 +12,7 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
 
-#region AdjustmentsController
+#region AdjustmentsDataAccess
 
 namespace WelleRel.Controllers
 {
@@ -169,7 +169,7 @@ namespace WelleRel.Models
 
 #endregion
 
-#region RequestsupplySchema
+#region RequestedSupplies
 
 namespace WelleRel.Models
 {
